@@ -38,7 +38,7 @@ public class OnGameStarting : BaseCallbackHandler
             CameraPlanesManager.Instance.OnLightDirection(
                     new Vector3((float)gameStarting.light_direction.x,
                         (float)gameStarting.light_direction.y,
-                        (float)gameStarting.light_direction.y));
+                        (float)gameStarting.light_direction.z));
         }
         // Players and buffered move packets from any previous match are cleared before the new
         // players are added, so stale opponents or packets are not applied.

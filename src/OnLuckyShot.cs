@@ -93,7 +93,7 @@ public class OnLuckyShot : BaseCallbackHandler
             CameraPlanesManager.Instance.OnLightDirection(
                     new Vector3((float)lucky_shotData.light_direction.x,
                         (float)lucky_shotData.light_direction.y,
-                        (float)lucky_shotData.light_direction.y));
+                        (float)lucky_shotData.light_direction.z));
         }
         
         // The manager is updated before the main UI is notified.

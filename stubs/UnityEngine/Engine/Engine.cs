@@ -439,8 +439,16 @@ namespace UnityEngine
 
     public static class Time
     {
+        private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
         public static float time;
         public static float deltaTime;
+
+        /// <summary>Real seconds since the program started, whatever the simulated time.</summary>
+        public static float realtimeSinceStartup
+        {
+            get { return (float)clock.Elapsed.TotalSeconds; }
+        }
     }
 
     public class YieldInstruction

@@ -338,6 +338,8 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
 
         public static float Abs(float f) { return Math.Abs(f); }
+        public static float Sin(float f) { return (float)Math.Sin(f); }
+        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
 

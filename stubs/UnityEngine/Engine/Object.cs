@@ -97,6 +97,11 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.All<Component>().OfType<T>().ToArray();
+        }
+
         public static Object FindObjectOfType(Type type)
         {
             foreach (GameObject go in Engine.AllGameObjects())

@@ -134,6 +134,7 @@ namespace UnityEngine
     public static class Screen
     {
         public static bool fullScreen;
+        public static int height = 1920;
         public static int sleepTimeout = SleepTimeout.SystemSetting;
     }
 
@@ -255,6 +256,9 @@ namespace UnityEngine.SceneManagement
         /// <summary>The scenes by name: each builder creates the scene's objects. Filled by the host.</summary>
         public static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
 
+        // The root objects that each loaded scene's build created.
+        private static readonly Dictionary<string, List<GameObject>> loadedRoots = new Dictionary<string, List<GameObject>>();
+
         /// <summary>Builds the scene during the next frame; Single first destroys what DontDestroyOnLoad did not keep.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
@@ -274,10 +278,27 @@ namespace UnityEngine.SceneManagement
                         Engine.DestroyNow(go);
                     }
                 }
+                List<GameObject> before = Engine.AllGameObjects().ToList();
                 build();
+                loadedRoots[sceneName] = Engine.AllGameObjects().Except(before).Where(g => g.transform.parent == null).ToList();
                 operation.isDone = true;
             });
             return operation;
+        }
+
+        /// <summary>Destroys the root objects that the scene's build created, at the end of the frame.</summary>
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            List<GameObject> roots;
+            if (loadedRoots.TryGetValue(sceneName, out roots))
+            {
+                foreach (GameObject go in roots)
+                {
+                    Object.Destroy(go);
+                }
+                loadedRoots.Remove(sceneName);
+            }
+            return new AsyncOperation { isDone = true };
         }
     }
 }

@@ -36,6 +36,17 @@ namespace UnityEngine
         }
     }
 
+    public class LineRenderer : Renderer
+    {
+        public int positionCount;
+        internal Vector3[] positions = new Vector3[0];
+
+        public void SetPositions(Vector3[] points)
+        {
+            positions = (Vector3[])points.Clone();
+        }
+    }
+
     public enum LightShadows
     {
         None,

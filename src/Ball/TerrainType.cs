@@ -1,0 +1,6 @@
+public enum TerrainType
+{
+    Grass,
+    Sand,
+    Ice
+}

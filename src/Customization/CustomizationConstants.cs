@@ -1,0 +1,8 @@
+public static class CustomizationConstants
+{
+    public enum CustomizationItemSlotType
+    {
+        BALL = 1,
+        CLUBS = 2
+    }
+}

@@ -1,0 +1,9 @@
+public class TierImagesDownloadsManager : AssetBundleDownloadsManager
+{
+    static TierImagesDownloadsManager instance;
+
+    public static TierImagesDownloadsManager Get()
+    {
+        return Get(ref instance);
+    }
+}

@@ -1,0 +1,12 @@
+namespace GameState
+{
+    public enum GameStateTypes
+    {
+        Login,
+        Menu,
+        PlayingStandard,
+        PlayingRush,
+        PlayingLuckyShot,
+        PlayingTutorial
+    }
+}

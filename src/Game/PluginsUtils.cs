@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class PluginsUtils
+{
+    public static float GetNativeRealtimeSinceStartup()
+    {
+        return Time.realtimeSinceStartup;
+    }
+}

@@ -1,0 +1,4 @@
+public class UINetworkPopup : UIPopup
+{
+    public static bool banned;
+}

@@ -1,0 +1,7 @@
+public class UIOpenBoxPage : UIPage
+{
+    public enum FromPrizeSituation
+    {
+        GoldenShot
+    }
+}
