@@ -73,6 +73,7 @@ public class AssetBundleDownloadsManager : MonoBehaviour
 
     public void LoadRequest(List<string> packageNames)
     {
+        Debug.Log(GetType().Name + ": requested " + string.Join(", ", packageNames));
         awaitingRequests = false;
         if (queue.Count == 0)
         {
@@ -97,6 +98,7 @@ public class AssetBundleDownloadsManager : MonoBehaviour
 
     public void SetNoNewRequests()
     {
+        Debug.Log(GetType().Name + ": no new requests");
         awaitingRequests = false;
     }
 

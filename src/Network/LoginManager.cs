@@ -1,4 +1,5 @@
 using golf;
+using Services;
 using UnityEngine;
 
 public class LoginManager : MonoBehaviour
@@ -31,14 +32,14 @@ public class LoginManager : MonoBehaviour
             // No token: the player closed the Facebook login and stays on the login page.
             if (token != null)
             {
-                Login(create_session.realm_enum.FACEBOOK, token);
+                Login(create_session.realm_enum.FACEBOOK, token, Facebook.UserId);
             }
         });
     }
 
-    private void Login(create_session.realm_enum realm, string token)
+    private void Login(create_session.realm_enum realm, string token, string facebookId = null)
     {
-        PlayerLoginData = new create_session { realm = realm, token = token };
+        PlayerLoginData = new create_session { realm = realm, token = token, facebook_id = facebookId };
         UIManager.Instance.Hide<UILoginPage>();
 
         req newReq = new req();

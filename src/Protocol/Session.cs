@@ -28,6 +28,7 @@ namespace golf
 
         [ProtoMember(1)] public realm_enum realm;
         [ProtoMember(2)] public string token;
+        [ProtoMember(3)] public string facebook_id;
     }
 
     [ProtoContract]

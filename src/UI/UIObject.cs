@@ -19,6 +19,7 @@ public class UIObject : MonoBehaviour
 
     public void Show()
     {
+        Debug.Log("Show " + GetType().Name);
         gameObject.SetActive(true);
         InvokeShowStart();
     }
@@ -30,6 +31,7 @@ public class UIObject : MonoBehaviour
             return;
         }
 
+        Debug.Log("Hide " + GetType().Name);
         PlayHideSound();
         gameObject.SetActive(false);
 

@@ -259,6 +259,8 @@ namespace UnityEngine
             }
         }
 
+        // As in Unity, every component of the destroyed hierarchy gets its messages while the
+        // others are still there; then the whole hierarchy goes.
         internal static void DestroyNow(Object obj)
         {
             if (!obj)
@@ -266,45 +268,37 @@ namespace UnityEngine
                 return;
             }
             GameObject go = obj as GameObject;
-            if (go == null)
-            {
-                DestroyComponent((Component)obj);
-                return;
-            }
-            foreach (Transform child in go.transform.children.ToList())
-            {
-                DestroyNow(child.gameObject);
-            }
-            foreach (Component c in go.components.Skip(1).ToList())
-            {
-                DestroyComponent(c);
-            }
-            if (go.transform.parent != null)
-            {
-                go.transform.parent.children.Remove(go.transform);
-            }
-            go.transform.isDestroyed = true;
-            go.isDestroyed = true;
-            gameObjects.Remove(go);
-        }
-
-        private static void DestroyComponent(Component c)
-        {
-            MonoBehaviour b = c as MonoBehaviour;
-            if (b != null)
+            List<Component> doomed = go == null ? new List<Component> { (Component)obj }
+                : go.GetComponentsInChildren<Component>(true).ToList();
+            foreach (MonoBehaviour b in doomed.OfType<MonoBehaviour>())
             {
                 StopCoroutines(b);
                 if (b.awoken && b.enabled && b.gameObject.activeInHierarchy)
                 {
                     Messages.Send(b, "OnDisable");
                 }
-                if (b.awoken)
+            }
+            foreach (MonoBehaviour b in doomed.OfType<MonoBehaviour>().Where(b => b.awoken))
+            {
+                Messages.Send(b, "OnDestroy");
+            }
+            foreach (Component c in doomed)
+            {
+                c.isDestroyed = true;
+                if (c is Transform)
                 {
-                    Messages.Send(b, "OnDestroy");
+                    c.gameObject.isDestroyed = true;
+                    gameObjects.Remove(c.gameObject);
+                }
+                else
+                {
+                    c.gameObject.components.Remove(c);
                 }
             }
-            c.gameObject.components.Remove(c);
-            c.isDestroyed = true;
+            if (go != null && go.transform.parent != null)
+            {
+                go.transform.parent.children.Remove(go.transform);
+            }
         }
 
         internal static void Invoke(MonoBehaviour owner, string methodName, float delay)

@@ -282,6 +282,7 @@ namespace UnityEngine.SceneManagement
                 build();
                 loadedRoots[sceneName] = Engine.AllGameObjects().Except(before).Where(g => g.transform.parent == null).ToList();
                 operation.isDone = true;
+                Debug.Log("Scene " + sceneName + " loaded");
             });
             return operation;
         }
