@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -13,6 +16,12 @@ using UnityEngine.UI;
 internal sealed class TestGame : IDisposable
 {
     public readonly GameServer.Server Server;
+
+    [ModuleInitializer]
+    internal static void FindAssets()
+    {
+        Application.dataPath = Path.GetFullPath(typeof(TestGame).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Assets").Value);
+    }
 
     /// <param name="gameUdpPort">Where the game sends its UDP packets, if not to the server stand-in.</param>
     public TestGame(int gameUdpPort = 0)

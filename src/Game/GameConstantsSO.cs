@@ -18,7 +18,7 @@ public class GameConstantsSO : ScriptableObject
 
     [Header("Hole magnet")]
     public float BaseMagnetInnerForce = 5f;
-    public float RepulsivePower = 200f;
+    public float RepulsivePower = 5f;
     public float MaximumAllowedAngleInner = 120f;
     public float InnerRadius = 0.4f;
     public float DeltaAltitude = 3.5f;

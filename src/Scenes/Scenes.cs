@@ -9,5 +9,6 @@ public static class Scenes
     {
         SceneManager.Builders[PreloaderScene.NAME] = PreloaderScene.Build;
         SceneManager.Builders[StageManager.MAIN_SCENE_NAME] = MainScene.Build;
+        SceneManager.Builders[EnvironmentScene.NAME] = EnvironmentScene.Build;
     }
 }
