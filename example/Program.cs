@@ -1,7 +1,7 @@
 // The host's part: starts the server stand-in on loopback, loads the preloader scene and runs the
 // engine's frames until stdin closes. Each stdin line is the player's input: "tap NAME" clicks the
 // button of the object NAME, "drag X1 Y1 X2 Y2" drags the pointer from one screen point to the other
-// (a shot), "server COMMAND" goes to the server stand-in.
+// (a shot), "back" presses the device's back key, "server COMMAND" goes to the server stand-in.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -73,13 +73,17 @@ public static class Program
         {
             Drag(Point(words[1], words[2]), Point(words[3], words[4]));
         }
+        else if (words.Length == 1 && words[0] == "back")
+        {
+            Input.PressKey(KeyCode.Escape);
+        }
         else if (words.Length > 1 && words[0] == "server")
         {
             Console.WriteLine(server.Command(string.Join(" ", words, 1, words.Length - 1)));
         }
         else if (words.Length > 0)
         {
-            Console.WriteLine("input: tap NAME | drag X1 Y1 X2 Y2 | server COMMAND");
+            Console.WriteLine("input: tap NAME | drag X1 Y1 X2 Y2 | back | server COMMAND");
         }
     }
 

@@ -46,6 +46,7 @@ public class GameManager : MonoBehaviour
             if (value && CurrentGameState == GameStateTypes.Login)
             {
                 CurrentGameState = GameStateTypes.Menu;
+                UIManager.Instance.Show<UIMain>();
             }
         }
     }

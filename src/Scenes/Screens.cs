@@ -26,6 +26,8 @@ public static class Screens
     static readonly int BOX_ICONS = Enum.GetValues(typeof(BoxCategory)).Length;
     // A match has up to six players: a ball's rank starts at the last, 6.
     const int MATCH_PLAYERS = 6;
+    // The lucky shot's prize popup shows coin or cash icon 2.
+    const int PRIZE_POPUP_ICONS = 3;
 
     public static GameObject Build()
     {
@@ -59,8 +61,8 @@ public static class Screens
         Serialized.Set(root.GetComponentInChildren<UIBoxPrizePopup>(true), "BoxIcons", SceneBuilder.Sprites(BOX_ICONS));
         foreach (UIGenericPrizePopup popup in root.GetComponentsInChildren<UIGenericPrizePopup>(true))
         {
-            Serialized.Set(popup, "CoinIcons", SceneBuilder.Sprites(1));
-            Serialized.Set(popup, "CashIcons", SceneBuilder.Sprites(1));
+            Serialized.Set(popup, "CoinIcons", SceneBuilder.Sprites(PRIZE_POPUP_ICONS));
+            Serialized.Set(popup, "CashIcons", SceneBuilder.Sprites(PRIZE_POPUP_ICONS));
         }
 
         BuildLuckyShotPage(root.GetComponentInChildren<UILuckyShotInGamePage>(true));
@@ -91,6 +93,8 @@ public static class Screens
     static void BuildUserProfilePopup(UIUserProfilePopup popup)
     {
         popup.zoomButton.onClick.AddListener(popup.Signal_OnZoomReleased);
+        popup.closeButtonCanvasGroup.gameObject.AddComponent<Button>().onClick.AddListener(popup.Signal_OnZoomObjectClosed);
+        popup.ZoomedImageContent.gameObject.AddComponent<CanvasGroup>();
         Serialized.Set(popup, "ClubsLocks", new List<GameObject>(Array.ConvertAll(Children<RectTransform>(popup.transform, "ClubLock", 3), t => t.gameObject)));
 
         Type clubType = typeof(UIUserProfilePopup).GetNestedType("ClubsInformation", BindingFlags.NonPublic);

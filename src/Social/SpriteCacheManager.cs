@@ -42,6 +42,8 @@ public class SpriteCacheManager : MonoBehaviour
 
     private IEnumerator Fetch(string url, string category, Action<Sprite, string> onReceived, Action<string> onFailed)
     {
+        // As a download does, the answer comes on a later frame, never within the call that asked.
+        yield return null;
         WWW www = new WWW(url);
         yield return www;
         if (!string.IsNullOrEmpty(www.error))

@@ -23,7 +23,7 @@ namespace GameServer
         private const int SuddenDeathSeconds = 30;
         private static readonly vector3 LightDirection = new vector3 { x = -0.5, y = -1, z = 0.5 };
         private const string Help = "commands: users | start USERID[,USERID...] OPPONENTS | move PLAYERID X Y Z [VX VY VZ] | shot PLAYERID X Y Z VX VY VZ"
-            + " | hole PLAYERID | request USERID | decline USERID | queue USERID";
+            + " | hole PLAYERID | request USERID | decline USERID | queue USERID | facebook FACEBOOKID | gift USERID FRIENDID | giftrequest USERID FRIENDID | gifts USERID";
 
         private class Client
         {
@@ -69,6 +69,14 @@ namespace GameServer
                 { req.type_enum.STOP_MOVING, StopMoving },
                 { req.type_enum.HOLE_COMPLETED, HoleCompleted },
                 { req.type_enum.MINIMIZE_GAME, MinimizeGame },
+                { req.type_enum.LUCKY_SHOT_UPDATE_REQUEST, LuckyShotUpdate },
+                { req.type_enum.MINIGAME_REQUEST, LuckyShotTaken },
+                { req.type_enum.MINIGAME_RESULT, LuckyShotResult },
+                { req.type_enum.GET_FRIENDS_REQUEST, GetFriends },
+                { req.type_enum.GIFT_ACTION_REQUEST, GiftAction },
+                { req.type_enum.GET_LEADERBOARD_REQUEST, GetLeaderboard },
+                { req.type_enum.COLLECT_FREE_BONUS_REQUEST, CollectFreeBonus },
+                { req.type_enum.CONSUME_PERK_REQUEST, ConsumePerk },
             };
         }
 
@@ -120,6 +128,11 @@ namespace GameServer
                             return Push(words[1], new req { type = req.type_enum.MATCH_REQUEST_DECLINED });
                         case "queue":
                             return Queue(words[1]);
+                        case "facebook":
+                        case "gift":
+                        case "giftrequest":
+                        case "gifts":
+                            return GiftCommand(words);
                     }
                 }
                 catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException)
@@ -243,7 +256,8 @@ namespace GameServer
                 if (user == null)
                 {
                     string id = (users.Count + 1).ToString();
-                    user = new User(id, (facebook ? "Player" : "Guest") + id, facebook ? login.facebook_id : null, DailyFreeLuckyShotPrizes());
+                    user = new User(id, (facebook ? "Player" : "Guest_") + id, facebook ? login.facebook_id : null, DailyFreeLuckyShotPrizes());
+                    user.Data.equipped_items = DefaultItems();
                     users.Add(user);
                 }
                 client.User = user;

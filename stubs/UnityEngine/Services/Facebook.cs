@@ -1,6 +1,6 @@
 // Stand-in for the Facebook service that GolfFacebook calls: init, a login that gives the user's
 // id and an access token, and app requests. A request reaches each friend asked for, is kept
-// under a new request id, and waits among that friend's pending requests.
+// under a new request id, and waits among that friend's pending requests; or, when told to, fails.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +28,9 @@ namespace Services
         /// <summary>The account that Login signs in; a new one per run unless the host sets another.</summary>
         public static string AccountId = "10" + new Random().Next(100000000, 999999999);
 
+        /// <summary>Set by the host or a test: every app request fails, as when the player closes the dialog.</summary>
+        public static bool FailRequests;
+
         public static string UserId { get; private set; }
 
         public static string AccessToken { get; private set; }
@@ -49,12 +52,12 @@ namespace Services
             callback(UserId, AccessToken);
         }
 
-        /// <summary>Answers the new request id and the friends reached, or an error when nobody is logged in.</summary>
+        /// <summary>Answers the new request id and the friends reached, or an error when nobody is logged in or requests fail.</summary>
         public static void SendAppRequest(string title, string message, string actionType, string objectId, List<string> to, Action<string, List<string>, string> callback)
         {
-            if (AccessToken == null)
+            if (AccessToken == null || FailRequests)
             {
-                callback(null, null, "not logged in");
+                callback(null, null, FailRequests ? "request failed" : "not logged in");
                 return;
             }
             string id = (++lastRequestId).ToString();
