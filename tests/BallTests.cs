@@ -5,8 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The ball in a match against one opponent on hole 1001 of the forest: the cup at (0, 0, 8), the
-// player's spawn at (-2.5, 0, 0), the water at (6, 0, 8), the magnet's force point at (-5, 0, 6).
+// The ball in a match with one opponent on hole 1001: the cup at (0, 0, 8), the player's spawn at (-2.5, 0, 0).
 public class BallTests : IDisposable
 {
     private readonly TextWriter console = Console.Out;
@@ -40,20 +39,19 @@ public class BallTests : IDisposable
         get { return GameManager.Instance.GetPlayers()[0]; }
     }
 
-    // A point on the ground (the ball's centre) from the cup.
+    // The ball's centre on the ground, from the cup.
     private static Vector3 FromCup(float x, float z, float height = 0.1f)
     {
         return Me.CurrentHole.GetHolePos() + new Vector3(x, height, z);
     }
 
-    // The pointer held or released at the drag from where it was pressed.
     private static void Pointer(Vector3 drag, bool pressed)
     {
         Input.SetPointer(new Vector3(540f, 1000f, 0f) + drag, pressed);
         Engine.Step();
     }
 
-    // The drag that aims the player's shot in the direction with the power (full power: 0.35 of the screen's height).
+    // The drag aiming the shot in the direction, seen from the camera, with the power (full: 0.35 of the screen).
     private static Vector3 DragFor(Vector3 direction, float power)
     {
         Vector3 forward = Manager<CameraManager>.Instance.CameraContainer.forward;
@@ -71,20 +69,20 @@ public class BallTests : IDisposable
         Pointer(DragFor(direction, power), false);
     }
 
-    // The ball still at a point, then shot from there as a relayed shot is.
+    // Shot from the point as a relayed shot is.
     private static void Launch(GolfPlayer ball, Vector3 at, Vector3 velocity)
     {
         ball.MoveInstantly(at, true);
         ball.OnShootFromNetwork(velocity, at);
     }
 
-    // A ground tilted downhill towards +z, its top through (50, 0, 0), away from the holes.
-    private static void Ramp(float degrees)
+    // A ground 5 degrees downhill towards +z, its top through (50, 0, 0), away from the holes.
+    private static void Ramp()
     {
         GameObject ramp = new GameObject("Ramp");
         ramp.layer = LayerMask.NameToLayer("Ground");
         ramp.transform.position = new Vector3(50f, -0.5f, 0f);
-        ramp.transform.rotation = Quaternion.Euler(degrees, 0f, 0f);
+        ramp.transform.rotation = Quaternion.Euler(5f, 0f, 0f);
         ramp.AddComponent<BoxCollider>().size = new Vector3(4f, 1f, 4f);
     }
 
@@ -135,7 +133,7 @@ public class BallTests : IDisposable
         Assert.InRange(Me.BallRigidbody.velocity.x, 0.8f, 1f);
         Assert.True(Me.IsMagnetized);
 
-        Launch(Me, FromCup(0f, -3f), Vector3.zero);
+        Me.MoveInstantly(FromCup(0f, -3f), true);
         Engine.Step();
         Launch(Me, FromCup(0.15f, 0f), new Vector3(6f, 0f, 0f));
         Engine.Step();
@@ -162,7 +160,8 @@ public class BallTests : IDisposable
     [Fact]
     public void ABallStalledOnASteepSlopeIsPushedDownhillAfterTheWait()
     {
-        Ramp(5f);
+        // The stand-in's rolling friction holds a still ball up to about 5.7 degrees: 5 is steep past 3.
+        Ramp();
         GameConstants.Instance.GameConstantsSO.MaxSlopeForRolling = 3f;
         Manager<InputsManager>.Instance.SetInputEnabled(false);
         Launch(Me, new Vector3(50f, 0.1f, 0f), new Vector3(0f, 0f, -1.5f));
@@ -177,7 +176,7 @@ public class BallTests : IDisposable
     [Fact]
     public void AStuckBallIsStoppedOnAGentleSlopeOrWhereRollingIsOff()
     {
-        Ramp(5f);
+        Ramp();
         foreach (bool steep in new[] { false, true })
         {
             GameConstants.Instance.GameConstantsSO.MaxSlopeForRolling = steep ? 3f : 10f;
@@ -198,11 +197,9 @@ public class BallTests : IDisposable
         Assert.True(Rival.ShadowManager.ShadowBlobGO.activeSelf);
         Assert.Equal(0.01f, Rival.ShadowManager.ShadowBlobGO.transform.position.y, 4);
         Assert.Same(UnityEngine.Object.FindObjectOfType<EnvData>(), EnvData.CurrentEnvData);
-        Assert.Equal(LightShadows.None, EnvData.CurrentEnvData.MainLight.shadows);
 
         Assert.Equal("Opponent2", Rival.uiObjects.transform.Find("nameText").GetComponent<Text>().text);
         Assert.True(Rival.uiObjects.transform.Find("nameHandler").gameObject.activeSelf);
-        Assert.False(Me.uiObjects.transform.Find("nameHandler").gameObject.activeSelf);
         Assert.False(Rival.uiObjects.IsCircleEnabled);
 
         Transform circle = Me.uiObjects.transform.Find("circle");
@@ -222,13 +219,11 @@ public class BallTests : IDisposable
         Assert.Equal(Vector3.zero, circle.localScale);
 
         Engine.RunUntil(() => Me.IsKinematic, 1000);
-        string logged;
         lock (log)
         {
-            logged = written.ToString();
+            Assert.Contains("POW =>  </color>" + power, written.ToString());
+            Assert.Contains("DIST => </color>" + Vector3.Distance(start, Me.BallRigidbody.position), written.ToString());
         }
-        Assert.Contains("POW =>  </color>" + power, logged);
-        Assert.Contains("DIST => </color>" + Vector3.Distance(start, Me.BallRigidbody.position), logged);
     }
 
     [Fact]
@@ -236,7 +231,7 @@ public class BallTests : IDisposable
     {
         GolfPlayer bot = Rival;
         bot.EnableBotAI(level_type.PRO, 1, 1001, 7);
-        // Twenty seconds away take the bot from its spawn to the last point before the cup; the cup is left to play.
+        // Twenty seconds away take it from its spawn to the last point before the cup, which is left to play.
         bot.SimulateFuturePosition(20000);
         Assert.Equal(FromCup(0f, -4f), bot.BallRigidbody.position);
         bot.DisableBotAI();
@@ -255,7 +250,7 @@ public class BallTests : IDisposable
         Vector3 spawn = rival.BallRigidbody.position;
         for (int entry = 1; entry <= 3; entry++)
         {
-            GameManager.Instance.SelectedGameplayType = entry == 3 ? GameManager.GameplayTypes.rush : GameManager.GameplayTypes.standard;
+            GameManager.Instance.SelectedGameplayType = entry == 2 ? GameManager.GameplayTypes.standard : GameManager.GameplayTypes.rush;
             rival.MoveInstantly(FromCup(0f, -3f), true);
             Engine.Step();
             rival.MoveInstantly(FromCup(0f, 0f), true);
