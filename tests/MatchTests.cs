@@ -49,7 +49,8 @@ public class MatchTests : IDisposable
     private void Start(int opponents, string users = "1")
     {
         game.Server.Command("start " + users + " " + opponents);
-        Assert.True(game.RunUntil(() => Logged("FIELD_READY, player 1 of match 1") && !Game.IsInCountDown));
+        // The server relays UDP moves once it has paired the game's UDP ping with its TCP one.
+        Assert.True(game.RunUntil(() => Logged("FIELD_READY, player 1 of match 1") && !Game.IsInCountDown && Logged("UDP from")));
     }
 
     [Fact]
