@@ -9,16 +9,9 @@ namespace Services
         public class Notification
         {
             public int Type;
-            public string Text;
-            public float DelaySeconds;
         }
 
         public static readonly List<Notification> Scheduled = new List<Notification>();
-
-        public static void Schedule(int type, string text, float delaySeconds)
-        {
-            Scheduled.Add(new Notification { Type = type, Text = text, DelaySeconds = delaySeconds });
-        }
 
         public static void CancelAllOfType(int type)
         {
