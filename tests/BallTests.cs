@@ -161,14 +161,15 @@ public class BallTests : IDisposable
     public void ABallStalledOnASteepSlopeIsPushedDownhillAfterTheWait()
     {
         // The stand-in's rolling friction holds a still ball up to about 5.7 degrees: 5 is steep past 3.
+        // The ball rolls across the slope, so only the ground's normal gives the way down.
         Ramp();
         GameConstants.Instance.GameConstantsSO.MaxSlopeForRolling = 3f;
         Manager<InputsManager>.Instance.SetInputEnabled(false);
-        Launch(Me, new Vector3(50f, 0.1f, 0f), new Vector3(0f, 0f, -1.5f));
+        Launch(Me, new Vector3(50f, 0.1f, 0f), new Vector3(1.5f, 0f, 0f));
 
-        Engine.RunFor(1.5f);
+        Engine.RunFor(3.2f);
         Assert.True(Me.BallRigidbody.velocity.magnitude < 0.025f);
-        Engine.RunFor(0.3f);
+        Engine.RunFor(0.5f);
         Assert.True(Me.BallRigidbody.velocity.z > 1f);
         Assert.False(Manager<InputsManager>.Instance.IsInputEnable);
     }

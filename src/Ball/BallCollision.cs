@@ -30,7 +30,7 @@ public class BallCollision : MonoBehaviour
 
     private void Awake()
     {
-        radius = GetComponent<SphereCollider>().radius;
+        radius = GetComponentInChildren<SphereCollider>().radius;
     }
 
     private void FixedUpdate()

@@ -29,7 +29,7 @@ public class BallPhysics : MonoBehaviour
     {
         body = GetComponent<Rigidbody>();
         ballCollision = GetComponent<BallCollision>();
-        radius = GetComponent<SphereCollider>().radius;
+        radius = GetComponentInChildren<SphereCollider>().radius;
     }
 
     private void FixedUpdate()

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The ball prefab: GolfPlayer's hierarchy with blank art. The rigidbody's object is the ball container, a
-/// direct child of the root, so that triggers find the GolfPlayer as its collider's parent.
+/// The ball prefab: GolfPlayer's hierarchy with blank art. The rigidbody is on the root, which gets the ball's
+/// collisions; the collider is on the ball container, a direct child, so that triggers find the GolfPlayer as
+/// its parent, and hiding the container in the hole takes the ball out of play.
 /// </summary>
 public static class BallPrefab
 {
@@ -20,11 +21,13 @@ public static class BallPrefab
         AddClubStats(root);
 
         // A ball at rest is kinematic and without gravity, as StopMoving leaves it.
-        GameObject ball = SceneBuilder.Child(root.transform, "BallContainer", typeof(Rigidbody), typeof(SphereCollider),
-            typeof(BallCollision), typeof(BallPhysics), typeof(PlayerHoleMagnet));
-        Rigidbody body = ball.GetComponent<Rigidbody>();
+        Rigidbody body = root.AddComponent<Rigidbody>();
+        root.AddComponent<BallCollision>();
+        root.AddComponent<BallPhysics>();
+        root.AddComponent<PlayerHoleMagnet>();
         body.isKinematic = true;
         body.useGravity = false;
+        GameObject ball = SceneBuilder.Child(root.transform, "BallContainer", typeof(SphereCollider));
         ball.GetComponent<SphereCollider>().radius = 0.1f;
 
         player.trailsContainer = SceneBuilder.Child(ball.transform, "Trails");
