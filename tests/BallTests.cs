@@ -45,6 +45,12 @@ public class BallTests : IDisposable
         return Me.CurrentHole.GetHolePos() + new Vector3(x, height, z);
     }
 
+    // The ball's centre on the cup's floor.
+    private static Vector3 InTheCup
+    {
+        get { return FromCup(0f, 0f, -0.2f); }
+    }
+
     private static void Pointer(Vector3 drag, bool pressed)
     {
         Input.SetPointer(new Vector3(540f, 1000f, 0f) + drag, pressed);
@@ -135,9 +141,10 @@ public class BallTests : IDisposable
 
         Me.MoveInstantly(FromCup(0f, -3f), true);
         Engine.Step();
-        Launch(Me, FromCup(0.15f, 0f), new Vector3(6f, 0f, 0f));
-        Engine.Step();
-        Assert.True(Me.BallRigidbody.velocity.y > 4f);
+        Launch(Me, FromCup(-1f, 0f), new Vector3(7f, 0f, 0f));
+        Assert.True(Engine.RunUntil(() => Me.BallRigidbody.velocity.y > 4f, 20));
+        Engine.RunFor(0.5f);
+        Assert.False(Me.IsInHole);
 
         Launch(Me, FromCup(0.15f, 0f, 4f), new Vector3(1f, 0f, 0f));
         Engine.Step();
@@ -254,7 +261,7 @@ public class BallTests : IDisposable
             GameManager.Instance.SelectedGameplayType = entry == 2 ? GameManager.GameplayTypes.standard : GameManager.GameplayTypes.rush;
             rival.MoveInstantly(FromCup(0f, -3f), true);
             Engine.Step();
-            rival.MoveInstantly(FromCup(0f, 0f), true);
+            rival.MoveInstantly(InTheCup, true);
             Engine.Step();
             Assert.Equal(entry == 3, rival.LastHoleCompleted);
         }
@@ -262,11 +269,11 @@ public class BallTests : IDisposable
 
         rival.EnableBotAI(level_type.PRO, 1, 1001, 7);
         Engine.Step();
-        rival.MoveInstantly(FromCup(0f, 0f), true);
+        rival.MoveInstantly(InTheCup, true);
         Engine.Step();
         Assert.True(rival.IsInHole);
 
-        Me.MoveInstantly(FromCup(0f, 0f), true);
+        Me.MoveInstantly(InTheCup, true);
         Engine.Step();
         Assert.True(Me.IsInHole);
         Assert.False(Me.ShadowManager.gameObject.activeSelf);

@@ -73,14 +73,14 @@ public class MatchTests : IDisposable
 
         Input.SetPointer(new Vector3(540f, 1000f, 0f), true);
         Engine.Step();
-        Input.SetPointer(new Vector3(540f, 700f, 0f), true);
+        Input.SetPointer(new Vector3(540f, 820f, 0f), true);
         Engine.Step();
-        Input.SetPointer(new Vector3(540f, 700f, 0f), false);
+        Input.SetPointer(new Vector3(540f, 820f, 0f), false);
         Engine.Step();
 
         // Full power is a drag of 0.35 of the screen's height; the club's power level 1 adds nothing.
         Vector3 velocity = Game.ThePlayer.BallRigidbody.velocity;
-        Assert.Equal(300f / (1920f * 0.35f) * Game.ThePlayer.PowMultiplier, velocity.magnitude, 2);
+        Assert.Equal(180f / (1920f * 0.35f) * Game.ThePlayer.PowMultiplier, velocity.magnitude, 2);
         Assert.True(velocity.z > 0f);
         Assert.True(game.RunUntil(() => Game.ThePlayer.IsInHole && Game.ThePlayer.TotalScore == 2));
         Assert.True(Logged("SHOT_TAKEN player 1") && Logged("HOLE_COMPLETED player 1 hole 1001"));

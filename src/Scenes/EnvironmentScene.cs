@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// The environment scene of the environments sheet ("forest"), blank art: EnvData with the main light and
-/// the scenery, and the holes side by side. A hole: a flat ground (top at y = 0), the cup with the hole
-/// magnet's triggers, a water box that respawns the ball, a magnet, the spawn points behind the cup facing
+/// the scenery, and the holes side by side. A hole: a flat ground (top at y = 0), the cup sunk in it with the
+/// hole magnet's triggers, a water box that respawns the ball, a magnet, the spawn points behind the cup facing
 /// it and the bots' graph to the cup; hole 1002 has a bunker on the way. A ball that leaves a ground falls
 /// into the out-of-bounds box below and respawns.
 /// </summary>
@@ -24,6 +24,9 @@ public static class EnvironmentScene
     static readonly Vector3 GROUND_SIZE = new Vector3(20f, 1f, 40f);
     static readonly Vector3 CUP = new Vector3(0f, 0f, 8f);
     const float CUP_RADIUS = 0.05f;
+    // The cup: a square opening in the ground (half its side), its trigger this deep and its floor twice as deep.
+    const float CUP_OPENING = 0.15f;
+    const float CUP_DEPTH = 0.15f;
     // The shot help's magnet circle: the hole magnet's inner radius at the top accuracy level (0.4 + 3 x 0.4).
     const float HOLE_MAGNET_RADIUS = 1.6f;
     const float HOLE_MAGNET_TINY_RADIUS = 0.25f;
@@ -72,9 +75,11 @@ public static class EnvironmentScene
         GameObject ground = SceneBuilder.Child(hole.transform, "Ground");
         ground.transform.localPosition = GROUND;
         ground.layer = LayerMask.NameToLayer("Ground");
-        ground.AddComponent<BoxCollider>().size = GROUND_SIZE;
+        BuildGroundAroundCup(ground);
 
-        Transform cup = Trigger(hole.transform, "Cup", CUP, CUP_RADIUS, typeof(HoleTrigger)).transform;
+        GameObject cupTrigger = Trigger(hole.transform, "Cup", CUP, CUP_RADIUS, typeof(HoleTrigger));
+        cupTrigger.GetComponent<SphereCollider>().center = Vector3.down * CUP_DEPTH;
+        Transform cup = cupTrigger.transform;
         GameObject magnetCircle = Trigger(cup, "HoleMagnet", Vector3.zero, HOLE_MAGNET_RADIUS);
         magnetCircle.tag = "HoleMagnet";
         magnetCircle.layer = LayerMask.NameToLayer("HoleMagnet");
@@ -117,6 +122,26 @@ public static class EnvironmentScene
             sand.sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, BUNKER_SIZE) };
         }
         return hole;
+    }
+
+    // The ground's boxes: before, after and beside the cup's square opening, and the cup's floor.
+    static void BuildGroundAroundCup(GameObject ground)
+    {
+        Vector3 cup = CUP - GROUND;
+        Vector3 min = -GROUND_SIZE * 0.5f;
+        Vector3 max = GROUND_SIZE * 0.5f;
+        GroundBox(ground, new Vector3(min.x, min.y, min.z), new Vector3(max.x, max.y, cup.z - CUP_OPENING));
+        GroundBox(ground, new Vector3(min.x, min.y, cup.z + CUP_OPENING), new Vector3(max.x, max.y, max.z));
+        GroundBox(ground, new Vector3(min.x, min.y, cup.z - CUP_OPENING), new Vector3(cup.x - CUP_OPENING, max.y, cup.z + CUP_OPENING));
+        GroundBox(ground, new Vector3(cup.x + CUP_OPENING, min.y, cup.z - CUP_OPENING), new Vector3(max.x, max.y, cup.z + CUP_OPENING));
+        GroundBox(ground, new Vector3(cup.x - CUP_OPENING, min.y, cup.z - CUP_OPENING), new Vector3(cup.x + CUP_OPENING, max.y - CUP_DEPTH * 2f, cup.z + CUP_OPENING));
+    }
+
+    static void GroundBox(GameObject ground, Vector3 min, Vector3 max)
+    {
+        BoxCollider box = ground.AddComponent<BoxCollider>();
+        box.center = (min + max) * 0.5f;
+        box.size = max - min;
     }
 
     static void TriggerBox(GameObject go, Vector3 position, Vector3 size)
