@@ -19,7 +19,9 @@ public class LuckyShotTests : IDisposable
 
     public void Dispose()
     {
-        Owned(0);
+        Paid(false);
+        UserProducts products = PlayerData.Instance.UserProducts;
+        products.UpdateLuckyShotOwned(-products.GetLuckyShotsOwned());
         UIManager.InputsEnabled = true;
         game.Dispose();
     }
@@ -44,10 +46,10 @@ public class LuckyShotTests : IDisposable
         return Page.transform.Find(child).gameObject.activeSelf;
     }
 
-    private static void Owned(int shots)
+    // The store's answer to a purchase.
+    private static void Paid(bool paid)
     {
-        UserProducts products = PlayerData.Instance.UserProducts;
-        products.UpdateLuckyShotOwned(shots - products.GetLuckyShotsOwned());
+        typeof(Services.StoreBilling).GetField("paid", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, paid);
     }
 
     private static List<int> BallItems
@@ -169,18 +171,22 @@ public class LuckyShotTests : IDisposable
         Assert.True(Restarted());
     }
 
+    // The product gives three shots: the first is spent at once, the next by the premium button after a quit.
     [Fact]
-    public void AfterAQuitAnOwnedShotIsSpentByThePremiumButton()
+    public void APaidPurchaseGivesShotsAndAfterAQuitTheButtonSpendsAnOwnedOne()
     {
         FreeShotLost();
+        Paid(true);
+        Shoot("btPremium", 120f);
+        Assert.True(Restarted());
+        Assert.Equal(2, PlayerData.Instance.UserProducts.GetLuckyShotsOwned());
         game.Tap("btBack");
-        Owned(1);
         Open();
         Assert.True(On("PremiumPage") && On("ShotContent") && !On("PayContent"));
 
         game.Tap("btPremium");
 
-        Assert.Equal(0, PlayerData.Instance.UserProducts.GetLuckyShotsOwned());
+        Assert.Equal(1, PlayerData.Instance.UserProducts.GetLuckyShotsOwned());
         Assert.False(Shown<UILuckyShotInGamePage>());
         Assert.True(game.RunUntil(() => Ball.CanShoot()));
     }
@@ -198,15 +204,16 @@ public class LuckyShotTests : IDisposable
     }
 
     // Each premium prize once, by kind: a timed box, cash, the hole's golden box, coins; then the end label.
-    // A shot owned on the premium page to pay is spent at once.
+    // The store pays: the shots are bought on the page to pay, then spent.
     [Fact]
     public void EachPremiumPrizeIsWonOnceByItsKindThenThePageEnds()
     {
         FreeShotLost();
-        Win(() => Stop(null, 0.17f), BoxCategory.Bronze);
-        Win(() => Stop(null, 0.3f), "10", true);
-        Win(() => Shoot(null, 150f), BoxCategory.Gold);
-        Win(() => Stop(null, 0.5f), "500", false);
+        Paid(true);
+        Win(() => Stop("btPremium", 0.17f), BoxCategory.Bronze);
+        Win(() => Stop("btPremium", 0.3f), "10", true);
+        Win(() => Shoot("btPremium", 150f), BoxCategory.Gold);
+        Win(() => Stop("btPremium", 0.5f), "500", false);
 
         Assert.True(On("EndLabel") && !On("btPremium"));
         Assert.Equal(0, LuckyShotManager.Instance.AvailablePrizes);
@@ -214,7 +221,6 @@ public class LuckyShotTests : IDisposable
 
     private void Win(Action shot, BoxCategory box)
     {
-        Owned(1);
         shot();
         Assert.True(game.RunUntil(() => Shown<UIBoxPrizePopup>()));
         UIManager.Instance.Hide<UIBoxPrizePopup>();
@@ -225,7 +231,6 @@ public class LuckyShotTests : IDisposable
 
     private void Win(Action shot, string amount, bool cash)
     {
-        Owned(1);
         shot();
         Assert.True(game.RunUntil(() => Shown<UILuckyShotPrizePopup>()));
         UILuckyShotPrizePopup popup = UIManager.Instance.Get<UILuckyShotPrizePopup>();
@@ -259,6 +264,9 @@ public class LuckyShotTests : IDisposable
         Assert.Equal(before, BallItems);
         Assert.False(Manager<CameraManager>.Instance.OverrideInLuckyShotMode);
         Assert.True(InputProvider.Instance.enabled);
+        Ball.CheckBallStuck.enabled = false;
+        Ball.OnShoot(0.5f, Vector3.forward);
+        Assert.False(Ball.CheckBallStuck.enabled);
     }
 
     [Fact]
