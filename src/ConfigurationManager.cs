@@ -308,6 +308,8 @@ public class ConfigurationManager : MonoBehaviour
 			}
 			ProceedWithoutDownloading(forceSaveFile);
 		}
+
+		latestRequest.Dispose();
 	}
 
 	private void ProceedWithoutDownloading(bool forceSaveFile)
@@ -365,6 +367,8 @@ public class ConfigurationManager : MonoBehaviour
 		else
 		{
 			valueMapError = true;
+			valueMapDownloaded = true;
+			ProcessConfigFile(true);
 		}
 		valueMapDownloaded = true;
 	}
@@ -385,6 +389,8 @@ public class ConfigurationManager : MonoBehaviour
 		{
 			gameConfigError = true;
 			Debug.LogError("GAME CONFIG ERROR: " + configRequest.error);
+			gameConfigDownloaded = true;
+			ProcessConfigFile(true);
 		}
 
 		gameConfigDownloaded = true;
@@ -416,6 +422,11 @@ public class ConfigurationManager : MonoBehaviour
 		{
 			 kPromo.Value.Downloaded= true;
 		}
+
+		if(ThereArePromoErrors())
+		{
+			ProcessConfigFile(true);
+		}
 	}
 
 	IEnumerator LoadTreatABTestConfigFile(int latestConfigVersion)
@@ -431,6 +442,8 @@ public class ConfigurationManager : MonoBehaviour
 		else
 		{
 			treatABTestConfigError = true;
+			treatABTestConfigDownloaded = true;
+			ProcessConfigFile(true);
 		}
 		
 		treatABTestConfigDownloaded = true;
@@ -452,6 +465,8 @@ public class ConfigurationManager : MonoBehaviour
 		{
 			localizationError = true;
 			Debug.LogError("LOCALIZATION ERROR: " + localizationRequest.error);
+			localizationDownloaded = true;
+			ProcessConfigFile(true);
 		}
 
 		localizationDownloaded = true;
@@ -613,8 +628,18 @@ public class ConfigurationManager : MonoBehaviour
 		{
 			Debug.LogWarning("errorInDownload - " +valueMapError +" "+gameConfigError+" "+localizationError);
 
-			ProceedWithoutDownloading(true);
 			latestConfigVersion = DEFAULT_LATEST;
+			ProceedWithoutDownloading(true);
+
+			valueMapRequest.Dispose();
+			configRequest.Dispose();
+			localizationRequest.Dispose();
+			treatABTestConfigRequest.Dispose();
+
+			foreach(KeyValuePair<string,PromoSystemData> kPromo in m_kPromoSystems)
+			{
+				kPromo.Value.Request.Dispose();
+			}
 			return;
 		}
 

@@ -320,6 +320,7 @@ public class GolfPlayer : MonoBehaviour
         ballPhysics = ballRigidbody.GetComponent<BallPhysics>();
         if (IsPlayer() && StageManager.Instance != null)
         {
+            StageManager.Instance.CurrentHoleAssigned -= OnStageManager_CurrentHoleAssigned;
             StageManager.Instance.CurrentHoleAssigned += OnStageManager_CurrentHoleAssigned;
         }
         ResetAll();
@@ -444,6 +445,7 @@ public class GolfPlayer : MonoBehaviour
 
         if (IsPlayer() && StageManager.Instance != null)
         {
+            StageManager.Instance.CurrentHoleAssigned -= OnStageManager_CurrentHoleAssigned;
             StageManager.Instance.CurrentHoleAssigned += OnStageManager_CurrentHoleAssigned;
         }
 
@@ -992,6 +994,7 @@ public class GolfPlayer : MonoBehaviour
     {
         if (!IsPlayer() && StageManager.Instance != null)
         {
+            StageManager.Instance.CurrentHoleAssigned -= OnStageManager_CurrentHoleAssigned;
             StageManager.Instance.CurrentHoleAssigned += OnStageManager_CurrentHoleAssigned;
         }
 

@@ -389,13 +389,13 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
         CurrentHoleConfig = holeConfig;
 
 
-        EnvironmentConfig holeEnvironment = ConfigurationManager.Instance.HolesConfigs.GetEnvConfig(holeConfig.EnvironemntId);
+        EnvironmentConfig holeEnvironment = holeConfig != null ? ConfigurationManager.Instance.HolesConfigs.GetEnvConfig(holeConfig.EnvironemntId) : null;
 
         UILoadingScreen loadingScreen = UIManager.Instance.Get<UILoadingScreen>();
 
 
         
-            if (holeEnvironment.DownloadRule != EnvironmentConfig.DownloadType.NONE)
+            if (holeConfig != null && holeEnvironment.DownloadRule != EnvironmentConfig.DownloadType.NONE)
             {
 
                 EnvAndHolesDownloadsManager.Get().StartDownloadAssetBundles(holeConfig.EnvironemntId);
@@ -1036,6 +1036,7 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
                 
                 UIManager.Instance.Get<UIFeedbackMessage>().Setup(LocalizationManager.Instance.GetLocaleString("purchase_server_error"), false);
                 UIManager.Instance.Show<UIFeedbackMessage>();
+                isloadingBundle = false;
               
             }
         }

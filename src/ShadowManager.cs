@@ -113,11 +113,11 @@ public class ShadowManager : MonoBehaviour
     public void Enable()
     {
         gameObject.SetActive(true);
-        ShadowProjectorGO.SetActive(true);
+        ShadowProjectorGO.SetActive(isPlayer);
     }
 
     /// <summary>
-    /// Also turns the projector off. Enable turns it back on for any ball, not only the player's.
+    /// Also turns the projector off. Enable turns it back on for the player's ball only.
     /// </summary>
     public void Disable()
     {

@@ -234,7 +234,7 @@ public class UIUserProfilePopup : UIPopup
             if (Manager<ClubsManager>.Instance.IsClubTypeUnlocked(clubTypes[i]))
             {
                 club = Manager<ClubsManager>.Instance.GetClub(club.Config.Id);
-                clubs[i].level.text = LocalizationManager.Instance.GetLocaleString("card_" + clubTypes[i].ToString().ToLower());
+                clubs[i].level.text = LocalizationManager.Instance.GetLocaleString(club.Config.Tag + "_name");
                 Sprite icon = club.GetClubIconForUi();
                 if (icon != null)
                 {
@@ -580,7 +580,7 @@ public class UIUserProfilePopup : UIPopup
 
             if (time / this.zoomedImageAnimDuration <= 0.05)
             {
-                this.zoomedImageCanvasGroup.alpha = DALTETEC.Math.DALTETECEasing.EaseInQuad(time, 0f, 1f, 0.05f);
+                this.zoomedImageCanvasGroup.alpha = DALTETEC.Math.DALTETECEasing.EaseInQuad(time / this.zoomedImageAnimDuration, 0f, 1f, 0.05f);
             }
             else if (this.zoomedImageCanvasGroup.alpha != 1f)
             {

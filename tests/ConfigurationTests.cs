@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -7,6 +10,9 @@ public class ConfigurationTests : IDisposable
 {
     private readonly string shipped = Application.dataPath;
     private readonly string assets = Path.Combine(Path.GetTempPath(), "golf-assets-" + Guid.NewGuid().ToString("N"));
+    private static readonly FieldInfo ConfigurationUrl = typeof(BuildConfigurationHandling.Setting).GetField("value", BindingFlags.Instance | BindingFlags.NonPublic);
+    private readonly object shippedUrl = ConfigurationUrl.GetValue(BuildConfigurationHandling.ConfigurationData);
+    private HttpListener http;
 
     public ConfigurationTests()
     {
@@ -21,6 +27,11 @@ public class ConfigurationTests : IDisposable
     public void Dispose()
     {
         Application.dataPath = shipped;
+        ConfigurationUrl.SetValue(BuildConfigurationHandling.ConfigurationData, shippedUrl);
+        if (http != null)
+        {
+            http.Close();
+        }
         Directory.Delete(assets, true);
     }
 
@@ -36,6 +47,46 @@ public class ConfigurationTests : IDisposable
             File.WriteAllText(Path.Combine(folder, file), text.Replace("Play golf with friends", "Version " + version));
         }
         File.WriteAllText(Path.Combine(configurations, "latest.txt"), version.ToString());
+    }
+
+    // The configuration URL served over HTTP from the test's folder; the failing file answers 404 half a second late, after the others.
+    private void Serve(string failing)
+    {
+        string url = "http://127.0.0.1:" + TestGame.FreePort() + "/";
+        http = new HttpListener();
+        http.Prefixes.Add(url);
+        http.Start();
+        new Thread(() =>
+        {
+            while (true)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = http.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                new Thread(() =>
+                {
+                    string path = Path.Combine(assets, "Configurations", context.Request.Url.AbsolutePath.TrimStart('/'));
+                    if (path.EndsWith(failing))
+                    {
+                        Thread.Sleep(500);
+                        context.Response.StatusCode = 404;
+                    }
+                    else
+                    {
+                        byte[] body = File.ReadAllBytes(path);
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                    }
+                    context.Response.Close();
+                }).Start();
+            }
+        }) { IsBackground = true }.Start();
+        ConfigurationUrl.SetValue(BuildConfigurationHandling.ConfigurationData, (Func<string>)(() => url.TrimEnd('/')));
     }
 
     private static string LoginTitle()
@@ -85,6 +136,29 @@ public class ConfigurationTests : IDisposable
         using (TestGame game = new TestGame())
         {
             Application.dataPath = Path.Combine(assets, "nowhere");
+
+            Assert.True(game.RunUntil(() => ConfigurationManager.Instance.DataReady));
+            Assert.Equal("Play golf with friends", LoginTitle());
+            Assert.Equal(10, ConfigurationManager.Instance.GetUsedConfigurationVersion());
+        }
+    }
+
+    // With a promo system too: each file of a newer version, failing after the others, leaves the shipped
+    // files in use and the shipped version as the one used, so the newer one is fetched again later.
+    [Theory]
+    [InlineData("ValueMap.json")]
+    [InlineData("GameConfiguration.json")]
+    [InlineData("translations.xml")]
+    [InlineData("TreatABTestConfiguration.xml")]
+    [InlineData("promo.xml")]
+    public void AFileThatFailsLastLeavesTheShippedFilesAndVersion(string failing)
+    {
+        Publish(11);
+        File.WriteAllText(Path.Combine(assets, "Configurations", "11", "promo.xml"), "<promo />");
+        Serve(failing);
+        using (TestGame game = new TestGame())
+        {
+            ConfigurationManager.Instance.GetMcPromoSystemData().Add("promo", new ConfigurationManager.PromoSystemData { PromoSystemID = "promo", PromoTextAsset = new TextAsset("<promo />") { name = "promo" } });
 
             Assert.True(game.RunUntil(() => ConfigurationManager.Instance.DataReady));
             Assert.Equal("Play golf with friends", LoginTitle());

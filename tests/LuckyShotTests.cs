@@ -116,6 +116,31 @@ public class LuckyShotTests : IDisposable
         Assert.Equal("200", Page.transform.Find("FreePage/FreePrize2/TfAmount").GetComponent<Text>().text);
     }
 
+    // The server names a hole that the configuration lacks: the default hole opens.
+    [Fact]
+    public void AnUnknownHoleOpensTheDefaultHole()
+    {
+        UILuckyShotButton.IsClicked = true;
+        GolfNetworkManager.Instance.Events.OnMessageReceived(new golf.req { type = golf.req.type_enum.LUCKY_SHOT_UPDATE_RESPONSE,
+            lucky_shot_update_response_data = new golf.lucky_shot { holeId = 9999, prizeId = 1, spawnPointId = 1, already_won = { 0, 0, 0, 0 } } });
+
+        Assert.True(game.RunUntil(() => Shown<UILuckyShotInGamePage>() && InputProvider.Instance.enabled));
+        Assert.Equal(1001, Ball.CurrentHole.Id);
+    }
+
+    // The environment is fetched on demand, from a package server that no one answers.
+    [Fact]
+    public void AFailedEnvironmentDownloadShowsTheErrorAndTheHoleStillOpens()
+    {
+        ConfigurationManager.Instance.HolesConfigs.GetEnvConfig(1).DownloadRule = EnvironmentConfig.DownloadType.ON_DEMAND;
+        AssetBundles.AssetBundleManager.SetSourceAssetBundleURL("http://127.0.0.1:" + TestGame.FreePort() + "/");
+        game.Tap("LuckyShotButton");
+
+        Assert.True(game.RunUntil(() => Shown<UIFeedbackMessage>()));
+        Assert.True(game.RunUntil(() => Shown<UILuckyShotInGamePage>() && InputProvider.Instance.enabled));
+        Assert.Equal(1001, Ball.CurrentHole.Id);
+    }
+
     [Fact]
     public void AFreeShotInAnAreaWinsItsPrizeThenThePageTurnsPremium()
     {

@@ -63,6 +63,7 @@ public class MatchTests : IDisposable
         Assert.Equal(new[] { "Opponent2", "Opponent3" }, Game.GetPlayers().Select(p => p.PlayerDisplayName));
         Assert.Equal(new[] { 1001, 1002 }, OnGameStarting.LastLoadedEnvHoles);
         Assert.Equal(1001, Game.ThePlayer.CurrentHole.Id);
+        Assert.Equal(new Vector3(-0.5f, -1f, 0.5f), CameraPlanesManager.Instance.LightDirection);
         Assert.Equal(new[] { PlayerData.Instance.CoreDetails.DisplayNameRaw, "Opponent2", "Opponent3", "" }, UIManager.Instance.Get<UIMatchmaking>().GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text).Take(4));
     }
 

@@ -114,7 +114,7 @@ public class ProfileTests : IDisposable
         Assert.False(popup.BtZoomGo.activeSelf);
         Assert.Equal("Classic ball", Text(popup, "TfBallLabel"));
         Assert.Equal("0% (0 of 0)", Text(popup, "TfWinRateValue"));
-        Assert.Equal(new[] { "Grass", "Locked (lock)", "Locked (lock)" }, Clubs(popup));
+        Assert.Equal(new[] { "Grass club", "Locked (lock)", "Locked (lock)" }, Clubs(popup));
     }
 
     [Fact]
