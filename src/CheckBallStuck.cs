@@ -83,22 +83,22 @@ public class CheckBallStuck : MonoBehaviour
         }
 
         //Sblocco palla da pendenza
-        bool isInTutorial = !TutorialManager.Instance.IsInState(typeof(FirstGameplayTutorial));
+        bool isNotInTutorial = !TutorialManager.Instance.IsInState(typeof(FirstGameplayTutorial));
         bool isReadyToRoll = player.ShotsCount > 0;
         bool isBallStuck = player.BallRigidbody.velocity.magnitude <= unlockVelocityThreshold;
         bool isPopupEmpty = popupSystem.ActivePopupsCount == 0;
-        bool isSuddenDeathOver = !GameManager.Instance.SuddenDeathTimerEnded;
-        bool isRespawning = !player.IsRespawning;
+        bool isSuddenDeathNotOver = !GameManager.Instance.SuddenDeathTimerEnded;
+        bool isNotRespawning = !player.IsRespawning;
 
-        bool isInputEnable = !Manager<InputsManager>.Instance.IsInputEnable;
-        bool isCircleEnable = !player.uiObjects.IsCircleEnabled;
-        bool isBallDragging = !Manager<InputsManager>.Instance.InputBall.IsDragging;
+        bool isInputDisabled = !Manager<InputsManager>.Instance.IsInputEnable;
+        bool isCircleHidden = !player.uiObjects.IsCircleEnabled;
+        bool isBallNotDragging = !Manager<InputsManager>.Instance.InputBall.IsDragging;
 
-        if (isInTutorial && isReadyToRoll && isBallStuck && isPopupEmpty && isSuddenDeathOver && isRespawning)
+        if (isNotInTutorial && isReadyToRoll && isBallStuck && isPopupEmpty && isSuddenDeathNotOver && isNotRespawning)
         {
             // The countdown runs while input is off, or while the aim circle is hidden and the
             // ball is not being dragged. Any other frame restarts it.
-            if (isInputEnable || (isCircleEnable && isBallDragging))
+            if (isInputDisabled || (isCircleHidden && isBallNotDragging))
             {
                 time -= Time.deltaTime;
                 if (time <= 0)

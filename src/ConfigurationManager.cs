@@ -734,8 +734,8 @@ public class ConfigurationManager : MonoBehaviour
 
 	public bool IsRealPopulationForced () 
 	{
-		string realPopularity = GeneralConfigs.GetIntValue("realPopulation", 0).ToString();
-		return realPopularity == "1";
+		string realPopulation = GeneralConfigs.GetIntValue("realPopulation", 0).ToString();
+		return realPopulation == "1";
 	}
 
 	//PERCENT OUT OF MAX

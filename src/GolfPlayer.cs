@@ -867,7 +867,7 @@ public class GolfPlayer : MonoBehaviour
             }
         }
 
-        var someVolume = IsPlayer() ? 0.9f : 1f;
+        var holeSoundVolume = IsPlayer() ? 0.9f : 1f;
         if (ShotsCount == 1)
         {
             if (IsPlayer())
@@ -881,7 +881,7 @@ public class GolfPlayer : MonoBehaviour
             {
                 if (AudioRequestsManager.Instance != null && CurrentHole != null)
                 {
-                    AudioRequestsManager.Instance.Request3DSound(CurrentHole.GetHoleTrans(), "hole_in_one", volume: someVolume);
+                    AudioRequestsManager.Instance.Request3DSound(CurrentHole.GetHoleTrans(), "hole_in_one", volume: holeSoundVolume);
                 }
             }
         }
@@ -889,13 +889,13 @@ public class GolfPlayer : MonoBehaviour
         {
             if (IsPlayer())
             {
-                GameAudioManager.Instance.PlaySound("hole_in", someVolume);
+                GameAudioManager.Instance.PlaySound("hole_in", holeSoundVolume);
             }
             else
             {
                 if (AudioRequestsManager.Instance != null && CurrentHole != null)
                 {
-                    AudioRequestsManager.Instance.Request3DSound(CurrentHole.GetHoleTrans(), "hole_in", volume: someVolume);
+                    AudioRequestsManager.Instance.Request3DSound(CurrentHole.GetHoleTrans(), "hole_in", volume: holeSoundVolume);
                 }
             }
         }
@@ -1106,24 +1106,24 @@ public class GolfPlayer : MonoBehaviour
 
         if (AudioRequestsManager.Instance)
         {
-            var someVolume = IsPlayer() ? 1f : 0.6f;
+            var hitSoundVolume = IsPlayer() ? 1f : 0.6f;
             if (AudioRequestsManager.Instance != null)
             {
                 if (IsOnSand)
                 {
-                    AudioRequestsManager.Instance.Request3DSound(BallRigidbody.transform, "sand_hit", volume: someVolume);
+                    AudioRequestsManager.Instance.Request3DSound(BallRigidbody.transform, "sand_hit", volume: hitSoundVolume);
                 }
                 else if (shotPower < 0.4f)
                 {
-                    AudioRequestsManager.Instance.Request3DSound(BallRigidbody.transform, "hit_green", volume: someVolume);
+                    AudioRequestsManager.Instance.Request3DSound(BallRigidbody.transform, "hit_green", volume: hitSoundVolume);
                 }
                 else if (shotPower >= 0.4f && shotPower < 0.8f)
                 {
-                    AudioRequestsManager.Instance.Request3DSound(BallRigidbody.transform, "hit_yellow", volume: someVolume);
+                    AudioRequestsManager.Instance.Request3DSound(BallRigidbody.transform, "hit_yellow", volume: hitSoundVolume);
                 }
                 else if (shotPower >= 0.8f && shotPower <= 1f)
                 {
-                    AudioRequestsManager.Instance.Request3DSound(BallRigidbody.transform, "hit_red", volume: someVolume);
+                    AudioRequestsManager.Instance.Request3DSound(BallRigidbody.transform, "hit_red", volume: hitSoundVolume);
                 }
             }
         }

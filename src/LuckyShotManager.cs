@@ -188,9 +188,9 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
         bool wasFreeShotAvailable = IsFreeShotAvailable == true; // Was available before update.
 
         SetTimeToNextFree(data.secs_until_next_free_lucky_shot, data.prizeId);
-        bool isFreeShotAvailable = IsFreeShotAvailable == false; // Is no longer available after update.
+        bool isFreeShotNoLongerAvailable = IsFreeShotAvailable == false; // Is no longer available after update.
 
-        if (wasFreeShotAvailable && isFreeShotAvailable)
+        if (wasFreeShotAvailable && isFreeShotNoLongerAvailable)
         {
             // This is an animation to switch to premium after the shooting. 
             isSwitchingToPremium = true;

@@ -20,9 +20,9 @@ public class OnLuckyShot : BaseCallbackHandler
     {
         CameraPlanesManager.Instance.OnShotTakenLuckyShot();
         Debug.Log("OnLuckyShot SendShotTaken");
-        req reqNotTaken = new req();
-        reqNotTaken.type = req.type_enum.MINIGAME_REQUEST;
-        GolfNetworkManager.Instance.SendRequest(NetworkManager.ConnectionType.Tcp, reqNotTaken);
+        req reqShotTaken = new req();
+        reqShotTaken.type = req.type_enum.MINIGAME_REQUEST;
+        GolfNetworkManager.Instance.SendRequest(NetworkManager.ConnectionType.Tcp, reqShotTaken);
     }
     public static void SendResult(int index)
     {

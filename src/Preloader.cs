@@ -31,7 +31,7 @@ public class Preloader : MonoBehaviour
     {
         UIManager.Instance.Show<UIConnectingPage>();
 
-        AssetBundles.AssetBundleManager.overrideDownloadingURL += AssetBundleManager2_overrideDownloadingURL;
+        AssetBundles.AssetBundleManager.overrideDownloadingURL += AssetBundleManager_overrideDownloadingURL;
 
         // Joins the path without trailing slashes and the postfix without outer slashes, ending in
         // one slash, e.g. "a/" and "/b/" give "a/b/".
@@ -40,7 +40,7 @@ public class Preloader : MonoBehaviour
         StartCoroutine(StartLoading());
     }
 
-    private static string AssetBundleManager2_overrideDownloadingURL(string manifestName, string bundleName)
+    private static string AssetBundleManager_overrideDownloadingURL(string manifestName, string bundleName)
     {
         string platformName = AssetBundles.Utility.GetPlatformName();
 
