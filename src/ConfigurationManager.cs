@@ -108,10 +108,9 @@ public class ConfigurationManager : MonoBehaviour
 	public string GetAssetBundlePath()
 	{
 		// SERVER [data / assetbundles_data] / PLATFORM [android/ios] /
-		string documentsFullPath = BuildConfigurationHandling.AssetBundlePathData.GetCurrentValue().TrimEnd(new char[]{'/'})
+		return BuildConfigurationHandling.AssetBundlePathData.GetCurrentValue().TrimEnd(new char[]{'/'})
 			+ "/" + BuildConfigurationHandling.AssetBundlePostfixData.GetCurrentValue().Trim(new char[]{'/'})
 			+ "/";
-		return documentsFullPath;
 	}
 
 	public Dictionary<string, PromoSystemData> GetMcPromoSystemData()
@@ -499,8 +498,7 @@ public class ConfigurationManager : MonoBehaviour
 
 			if(reqText != null && reqText.Length > 0)
 			{
-				Dictionary<string, object> configurationDataDict;
-				configurationDataDict = Json.Deserialize(reqText) as Dictionary<string, object>;
+				Dictionary<string, object> configurationDataDict = Json.Deserialize(reqText) as Dictionary<string, object>;
 				latestConfiguration = configurationDataDict[id] as Dictionary<string, object>;
 				gameConfigDownloaded = true;
 			}
@@ -766,8 +764,7 @@ public class ConfigurationManager : MonoBehaviour
 		}
 		sr.Close();
 
-		Dictionary<string, object> configurationDataDict;
-		configurationDataDict = Json.Deserialize(fileContents) as Dictionary<string, object>;
+		Dictionary<string, object> configurationDataDict = Json.Deserialize(fileContents) as Dictionary<string, object>;
 		Dictionary<string, object> configData = configurationDataDict["gameConfig"] as Dictionary<string, object>;
 
 		ConfigurationParser.Initialize(configData);
@@ -830,8 +827,7 @@ public class ConfigurationManager : MonoBehaviour
 		versionMatrixList = new List<int>();
 		foreach(ConfigurationRow row in versionMatrixRows)
 		{
-			int androidVersion = 0;
-			androidVersion = row.GetInt("androidVersion", 0);
+			int androidVersion = row.GetInt("androidVersion", 0);
 			versionMatrixList.Add(androidVersion);
 			
 			Debug.Log("<color=yellow> ParseVersionMatrix </color>");

@@ -1031,8 +1031,7 @@ public class GolfPlayer : MonoBehaviour
         Vector3 adjacentPoint = Vector3.zero;
         if (Physics.Raycast(ballRigidbody.position, Vector3.down, out hit, 0.5f))
         {
-            float hit_angle = Vector3.Angle(Vector3.up, hit.normal);
-            ray_angle = hit_angle;
+            ray_angle = Vector3.Angle(Vector3.up, hit.normal);
             originalPoint = hit.point;
         }
 
@@ -1561,8 +1560,7 @@ public class GolfPlayer : MonoBehaviour
             return 0;
         }
 
-        float distance = Vector3.Distance(BallRigidbody.transform.position, CurrentHole.GetHolePos());
-        return distance;
+        return Vector3.Distance(BallRigidbody.transform.position, CurrentHole.GetHolePos());
     }
 
     public void ComputeDistanceOnCurrentGraph()

@@ -208,7 +208,6 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
         TimeReceivedToNextShot = time;
 
         LuckyShotConfigHandler.LuckyShotPrizeConfig prizeConfig = ConfigurationManager.Instance.LuckyShotConfigs.GetGoldenShotPrizesConfig(prizeId);
-        List<KeyValuePair<string, int>> prizes = prizeConfig.PrizesList;
 
         IsFreeShotAvailable = (prizeConfig.PrizeTag.ToLower() == "daily_free");
 

@@ -29,7 +29,7 @@ public class OnGetFreeCoins : BaseCallbackHandler
         if(collectType == collect_free_bonus_request.game_type_enum.COINS)
         {
             // The popup uses localized texts and the bonus amount known before the request.
-            var prizePopup = UIGenericPrizePopup.Setup(
+            UIGenericPrizePopup.Setup(
                LocalizationManager.Instance.GetLocaleString("freecoins_reward_title"),
                LocalizationManager.Instance.GetLocaleString("freecoins_reward_descr"),
                FreeCoinsDataHandler.Instance.FreeCoinsBonusAmount(),
@@ -37,7 +37,7 @@ public class OnGetFreeCoins : BaseCallbackHandler
                0,
                true);
 
-            UIGenericPrizePopup uiPrizePopup = UIManager.Instance.Show<UIGenericPrizePopup>();
+            UIManager.Instance.Show<UIGenericPrizePopup>();
 
             // Minus one marks the coins bonus data as stale until a reply sets a real time.
             FreeCoinsDataHandler.Instance.FreeCoinsBonusDataReceiveTime = -1f;

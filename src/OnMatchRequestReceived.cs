@@ -1,6 +1,5 @@
 /*
- * Registers for incoming match requests; the handler reads the match request data but does nothing
- * with it.
+ * Registers for incoming match requests; the handler does nothing with them.
  */
 using golf;
 
@@ -13,6 +12,5 @@ public class OnMatchRequestReceived : BaseCallbackHandler
 
     private void Receive(object sender, NetworkEventHandler.OnMessageReceivedEventArgs e)
     {
-        match_request match_requestData = e.response.match_request_data;
     }
 }

@@ -51,8 +51,7 @@ public class Preloader : MonoBehaviour
         {
             string baseDownloadingURL = AssetBundleManager.BaseDownloadingURL;
             baseDownloadingURL = baseDownloadingURL.Substring(0, baseDownloadingURL.LastIndexOf(platformName));
-            string localPath = baseDownloadingURL + manifestName + "/" + bundleName;
-            return localPath;
+            return baseDownloadingURL + manifestName + "/" + bundleName;
         }
 
         return null;

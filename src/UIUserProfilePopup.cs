@@ -158,7 +158,7 @@ public class UIUserProfilePopup : UIPopup
         winStreak = winStreak.Replace("$V", activityDetails.WinStreak.ToString());
         winStreak = winStreak.Replace("$R", activityDetails.BestWinStreak.ToString());
         
-        string winRate = activityDetails.GamesPlayed > 0 ? Mathf.Round((float)activityDetails.GamesWon / (float)activityDetails.GamesPlayed * 100f).ToString("F0") + "%" : "0%";
+        string winRate = activityDetails.GamesPlayed > 0 ? Mathf.Round((float)activityDetails.GamesWon / activityDetails.GamesPlayed * 100f).ToString("F0") + "%" : "0%";
 
         int global = activityDetails.BestRankGlobal;
         int country = activityDetails.BestRankCountry;
@@ -303,7 +303,7 @@ public class UIUserProfilePopup : UIPopup
         string winStreak = LocalizationManager.Instance.GetLocaleString("profile_win_streak_value");
         winStreak = winStreak.Replace("$V", userData.win_streak.ToString());
         winStreak = winStreak.Replace("$R", userData.best_win_streak.ToString());
-        string winRate = userData.games_played > 0 ? Mathf.Round((float)userData.games_won / (float)userData.games_played * 100f).ToString("F0") + "%" : "0%";
+        string winRate = userData.games_played > 0 ? Mathf.Round((float)userData.games_won / userData.games_played * 100f).ToString("F0") + "%" : "0%";
 
         int global = userData.best_rank_global;
         int country = userData.best_rank_country;
@@ -475,8 +475,7 @@ public class UIUserProfilePopup : UIPopup
     public void Signal_OnZoomReleased()
     {
         avatarUrl = UserAvatar.GetAvatarUrl(userId, UserAvatar.SizeTier.Large);
-        var category = SpriteCacheManager.TEMPORARY_CATEGORY;
-        category = SpriteCacheManager.PERMANENT_CATEGORY;
+        var category = SpriteCacheManager.PERMANENT_CATEGORY;
         var spriteFromCache = SpriteCacheManager.Instance.GetSpriteFromCache(avatarUrl, category, new System.Action<Sprite, string>(this.OnZoomedAvatarReceived), new System.Action<string>(this.OnZoomedAvatarFailedReceived));
         
         if (!spriteFromCache)
