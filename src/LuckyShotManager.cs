@@ -324,8 +324,8 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
             goldenShotClubStats = generalConfigs.GetIntArray("luckyShotPremiumCubStats", ',');
         }
 
-        Manager<PlayerCustomizationDataManager>.Get().Equip(1, skinId);
-        Manager<PlayerCustomizationDataManager>.Get().Equip(1, trailId);
+        Manager<PlayerCustomizationDataManager>.Get().Equip((int)CustomizationConstants.CustomizationItemSlotType.BALL, skinId);
+        Manager<PlayerCustomizationDataManager>.Get().Equip((int)CustomizationConstants.CustomizationItemSlotType.BALL, trailId);
 
         if (Manager<ClubsManager>.Instance)
         {
@@ -343,7 +343,7 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
             {
                 for (int i = 0; i < pair.Value.List.Count; i++)
                 {
-                    if(pair.Value.SlotId == 2)
+                    if(pair.Value.SlotId == (int)CustomizationConstants.CustomizationItemSlotType.CLUBS)
                     {
                         if(Manager<ClubsManager>.Instance)
                         {

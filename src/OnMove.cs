@@ -45,7 +45,7 @@ public class OnMove : BaseCallbackHandler
     {
         // The leading byte identifies the message type, which is why receivers start reading at
         // offset 1.
-        byte networkMessageType = 73;
+        byte networkMessageType = NetworkEventHandler.MOVE_UDP_TYPE;
         byte[] bytesMessageType = new byte[] { networkMessageType };
 
         // BitConverter uses the machine's byte order, so both ends must share it; the int id is

@@ -188,7 +188,7 @@ public class UIUserProfilePopup : UIPopup
         foreach (var id in equipmentItems)
         {
             CustomizationItemData data = Manager<CharacterCustomizationManager>.Get().GetCustomizationItem(id);
-            if (data.Type.ID == 1)
+            if (data.Type.ID == CustomizationConfigurationTypeStepCell.BALL_SKIN_ID)
             {
                 Sprite icon = data.Model ? data.Model.EquipIcon : data.OtherModel ? data.OtherModel.EquipIcon : null;
 
@@ -398,7 +398,7 @@ public class UIUserProfilePopup : UIPopup
                         break;
                     case TerrainType.Sand:
                         TierConfig clubTierUnlockSand =
-                            ConfigurationManager.Instance.TiersConfigs.TiersConfigByID[100];
+                            ConfigurationManager.Instance.TiersConfigs.TiersConfigByID[ClubsManager.SAND_TIER_ID];
                         if (userData.level >= clubTierUnlockSand.LevelLock)
                         {
                             clubs[1].level.text = LocalizationManager.Instance.GetLocaleString(club.Config.Tag+"_name");
@@ -432,7 +432,7 @@ public class UIUserProfilePopup : UIPopup
                         break;
                     case TerrainType.Ice:
                         TierConfig clubTierUnlockIce =
-                            ConfigurationManager.Instance.TiersConfigs.TiersConfigByID[200];
+                            ConfigurationManager.Instance.TiersConfigs.TiersConfigByID[ClubsManager.ICE_TIER_ID];
                         if (userData.level >= clubTierUnlockIce.LevelLock)
                         {
                             clubs[2].level.text = LocalizationManager.Instance.GetLocaleString(club.Config.Tag + "_name");

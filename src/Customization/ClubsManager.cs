@@ -9,8 +9,8 @@ using UnityEngine;
 public class ClubsManager : MonoBehaviour
 {
     // The tiers whose level unlocks the sand and the ice clubs; the grass club is always unlocked.
-    const int SAND_TIER_ID = 100;
-    const int ICE_TIER_ID = 200;
+    public const int SAND_TIER_ID = 100;
+    public const int ICE_TIER_ID = 200;
 
     readonly Dictionary<int, Club> clubs = new Dictionary<int, Club>();
 

@@ -13,7 +13,7 @@ public class NetworkEventHandler
     }
 
     // The first byte of a UDP packet: see OnMove.Send and OnPing.Send (the server echoes a ping as its pang).
-    private const byte MOVE_UDP_TYPE = 73;
+    public const byte MOVE_UDP_TYPE = 73;
     private const byte PANG_UDP_TYPE = 11;
 
     private readonly Dictionary<req.type_enum, EventHandler> handlers = new Dictionary<req.type_enum, EventHandler>();
