@@ -74,7 +74,7 @@ public static class GiftFlow {
 		}
 		// Unknown names yield an empty action, so a chain built before registration still holds
 		// that step but it does nothing.
-		return (paramters)=>{};
+		return (parameters)=>{};
 	}
 	/// <summary>
 	/// Must run after the custom actions are defined, since each Create method captures them once;

@@ -593,8 +593,8 @@ public class GolfPlayer : MonoBehaviour
 
             if (didhit)
             {
-                Vector3 hitNornal = hit.normal * BallRadius;
-                Vector3 pos = hit.point + hitNornal;
+                Vector3 hitNormal = hit.normal * BallRadius;
+                Vector3 pos = hit.point + hitNormal;
                 rigidbody.transform.position = pos;
             }
         }
@@ -1662,13 +1662,13 @@ public class GolfPlayer : MonoBehaviour
         monkeyAgent.enabled = false;
     }
 
-    public void SimulateFuturePosition(int allMiniminizedTimer)
+    public void SimulateFuturePosition(int allMinimizedTimer)
     {
         if (IsInHole)
         {
             return;
         }
-        monkeyAgent.SimulateFuturePosition(allMiniminizedTimer);
+        monkeyAgent.SimulateFuturePosition(allMinimizedTimer);
     }
 
     #endregion

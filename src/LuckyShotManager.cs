@@ -388,7 +388,7 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
         CurrentHoleConfig = holeConfig;
 
 
-        EnvironmentConfig holeEnvironment = holeConfig != null ? ConfigurationManager.Instance.HolesConfigs.GetEnvConfig(holeConfig.EnvironemntId) : null;
+        EnvironmentConfig holeEnvironment = holeConfig != null ? ConfigurationManager.Instance.HolesConfigs.GetEnvConfig(holeConfig.EnvironmentId) : null;
 
         UILoadingScreen loadingScreen = UIManager.Instance.Get<UILoadingScreen>();
 
@@ -397,12 +397,12 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
             if (holeConfig != null && holeEnvironment.DownloadRule != EnvironmentConfig.DownloadType.NONE)
             {
 
-                EnvAndHolesDownloadsManager.Get().StartDownloadAssetBundles(holeConfig.EnvironemntId);
-                MonkeyDatabasesDownloadManager.Get().StartDownloadAssetBundles(holeConfig.EnvironemntId);
+                EnvAndHolesDownloadsManager.Get().StartDownloadAssetBundles(holeConfig.EnvironmentId);
+                MonkeyDatabasesDownloadManager.Get().StartDownloadAssetBundles(holeConfig.EnvironmentId);
 
                 
-                bool bundlesAreDownloaded = EnvAndHolesDownloadsManager.Get().AreAssetBundlesDownloaded(holeConfig.EnvironemntId)
-                    && MonkeyDatabasesDownloadManager.Get().AreAssetBundlesDownloaded(holeConfig.EnvironemntId);
+                bool bundlesAreDownloaded = EnvAndHolesDownloadsManager.Get().AreAssetBundlesDownloaded(holeConfig.EnvironmentId)
+                    && MonkeyDatabasesDownloadManager.Get().AreAssetBundlesDownloaded(holeConfig.EnvironmentId);
 
                 bundleName = holeEnvironment.SceneName;
 
@@ -419,7 +419,7 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
         // LOADING EVERYTHING
         while (isloadingBundle)
         {
-            float progress = EnvAndHolesDownloadsManager.Get().GetAssetBundlesLoadProgressWithMonkeys(holeConfig.EnvironemntId);
+            float progress = EnvAndHolesDownloadsManager.Get().GetAssetBundlesLoadProgressWithMonkeys(holeConfig.EnvironmentId);
 
             loadingScreen.LoadingUpdate(progress);
 
@@ -444,7 +444,7 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
 
         if (holeConfig != null)
         {
-            string sceneName = ConfigurationManager.Instance.HolesConfigs.GetEnvConfig(holeConfig.EnvironemntId).SceneName;
+            string sceneName = ConfigurationManager.Instance.HolesConfigs.GetEnvConfig(holeConfig.EnvironmentId).SceneName;
 
             StageManager.Instance.Load(sceneName, new int[] { holeId });
         }
@@ -1024,8 +1024,8 @@ public class LuckyShotManager : MonoBehaviour, AssetBundleDownloadsManager.IList
         {
             if (string.IsNullOrEmpty(error))
             {
-                if (EnvAndHolesDownloadsManager.Get().AreAssetBundlesDownloaded(CurrentHoleConfig.EnvironemntId) &&
-                    MonkeyDatabasesDownloadManager.Get().AreAssetBundlesDownloaded(CurrentHoleConfig.EnvironemntId))
+                if (EnvAndHolesDownloadsManager.Get().AreAssetBundlesDownloaded(CurrentHoleConfig.EnvironmentId) &&
+                    MonkeyDatabasesDownloadManager.Get().AreAssetBundlesDownloaded(CurrentHoleConfig.EnvironmentId))
                 {
                     isloadingBundle = false;
                 }

@@ -130,7 +130,7 @@ public class OnGiftAction : BaseCallbackHandler
         });
     }
 
-    public static void ConsumeGiftRquest(string giftId)
+    public static void ConsumeGiftRequest(string giftId)
     {
         // Only the id is set; amount and other party keep their default values.
         Send(new gift_action()
@@ -150,7 +150,7 @@ public class OnGiftAction : BaseCallbackHandler
     }
     #endregion
 
-    #region reveiving
+    #region receiving
     private void OnGiftActionResponseReceived(object sender, NetworkEventHandler.OnMessageReceivedEventArgs e)
     {
         gift_action_result result = e.response.gift_action_response_data;

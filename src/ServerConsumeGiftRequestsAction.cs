@@ -46,7 +46,7 @@ public class ServerConsumeGiftRequestsAction : SendMessagesToServerAction {
 		return giftIdsToConsume == null ? 0 : giftIdsToConsume.Count;
 	}
 	protected override void SendMessageToServer(int currentIndex) {
-		OnGiftAction.ConsumeGiftRquest(giftIdsToConsume[currentIndex]);
+		OnGiftAction.ConsumeGiftRequest(giftIdsToConsume[currentIndex]);
 	}
 
 }

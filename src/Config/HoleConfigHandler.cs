@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class HoleConfig
 {
-    public int EnvironemntId;
+    public int EnvironmentId;
 }
 
 public class EnvironmentConfig
@@ -27,7 +27,7 @@ public class HoleConfigHandler
     {
         foreach (ConfigurationRow row in ConfigurationParser.GetList("holes"))
         {
-            holes[row.GetInt("id")] = new HoleConfig { EnvironemntId = row.GetInt("environmentId") };
+            holes[row.GetInt("id")] = new HoleConfig { EnvironmentId = row.GetInt("environmentId") };
         }
 
         foreach (ConfigurationRow row in ConfigurationParser.GetList("environments"))
