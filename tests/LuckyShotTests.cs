@@ -294,6 +294,21 @@ public class LuckyShotTests : IDisposable
         Assert.False(Ball.CheckBallStuck.enabled);
     }
 
+    // The lucky shot turns the input off while it can't shoot; a match started after it is left is shot.
+    [Fact]
+    public void AMatchStartedAfterALuckyShotWasLeftIsShot()
+    {
+        FreeShotLost();
+        Input.PressKey(KeyCode.Escape);
+        Engine.Step();
+        Assert.True(Shown<UIMain>());
+
+        game.Server.Command("start 1 1");
+        Assert.True(game.RunUntil(() => GameManager.Instance.CurrentGameState == GameState.GameStateTypes.PlayingStandard && !GameManager.Instance.IsInCountDown));
+        Shoot(null, 180f);
+        Assert.True(Ball.IsMoving());
+    }
+
     [Fact]
     public void ADisconnectWhileOpeningEndsTheMinigame()
     {

@@ -235,6 +235,8 @@ public class GameManager : MonoBehaviour
         CurrentGameState = SelectedGameplayType == GameplayTypes.rush ? GameStateTypes.PlayingRush : GameStateTypes.PlayingStandard;
         matchStartTime = Time.time + GameConstants.Instance.GameConstantsSO.CountdownTime;
         Elements3DRef.OnPlayingEnter();
+        // The lucky shot may have left the input off.
+        Manager<InputsManager>.Instance.SetInputEnabled(true);
         MovePlayersToStartPositionInCurrentHole();
     }
 }
