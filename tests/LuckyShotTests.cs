@@ -305,6 +305,8 @@ public class LuckyShotTests : IDisposable
 
         game.Server.Command("start 1 1");
         Assert.True(game.RunUntil(() => GameManager.Instance.CurrentGameState == GameState.GameStateTypes.PlayingStandard && !GameManager.Instance.IsInCountDown));
+        int[] grassClubStats = Manager<ClubsManager>.Instance.GetEquippedClubForTerrainType(TerrainType.Grass).Config.Stats;
+        Assert.Equal(Array.ConvertAll(grassClubStats, stat => stat - 1), GameManager.Instance.ThePlayer.PlayerClubStatHandler.Levels);
         Shoot(null, 180f);
         Assert.True(Ball.IsMoving());
     }

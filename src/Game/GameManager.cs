@@ -235,8 +235,9 @@ public class GameManager : MonoBehaviour
         CurrentGameState = SelectedGameplayType == GameplayTypes.rush ? GameStateTypes.PlayingRush : GameStateTypes.PlayingStandard;
         matchStartTime = Time.time + GameConstants.Instance.GameConstantsSO.CountdownTime;
         Elements3DRef.OnPlayingEnter();
-        // The lucky shot may have left the input off.
+        // The lucky shot may have left the input off and its golden club's stats on the ball.
         Manager<InputsManager>.Instance.SetInputEnabled(true);
+        Manager<ClubsManager>.Instance.UtilizeClub(TerrainType.Grass);
         MovePlayersToStartPositionInCurrentHole();
     }
 }
